@@ -1,0 +1,10 @@
+using System;
+
+namespace FictionEngine.Engine
+{
+	[Serializable]
+	public struct Infos
+	{
+		public short players;
+	}
+}
