@@ -831,7 +831,7 @@ public class Story : IStory
 		if(!string.IsNullOrEmpty(m_currentFile) && System.IO.File.Exists(TemporaryFolder.instance.path + m_guid + "/" + m_currentFile + ".bytes"))
 		{
 			ObjectsContainer data = new ObjectsContainer();
-			DataManager.LoadBinaryData(TemporaryFolder.instance.path + m_guid + "/" + m_currentFile + ".bytes", ref data);
+			DataManager.LoadBinaryData(TemporaryFolder.instance.path + m_guid + "/" + m_currentFile + ".bytes", out data);
 			for(int i = 0; i < m_fictionObjects.Length; i++)
             {
 				m_fictionObjects[i].SetPersistentData(data.objects[i]);

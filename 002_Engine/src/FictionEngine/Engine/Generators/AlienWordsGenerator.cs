@@ -20,7 +20,7 @@ namespace FictionEngine.Engine.Generators
 				if (rule == 1 && length == 1)
 					value += "-";
 
-				int chunk = Random.Range(0, 100);
+				int chunk = UnityEngine.Random.Range(0, 100);
 				chunk *= 3;
 
 				value += m_random.Substring(chunk, 3);
