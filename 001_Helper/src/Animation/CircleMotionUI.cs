@@ -44,8 +44,9 @@ namespace Helper.Animation
                     break;
             }
 
-            // The sign flips which way the angle grows; one full turn is always 2π.
-            m_multiplicator = m_direction == Direction.Clockwise ? 1 : -1;
+            // The sign flips which way the angle grows; one full turn is always 2π. With y up, a
+            // falling angle turns clockwise.
+            m_multiplicator = m_direction == Direction.Clockwise ? -1 : 1;
         }
 
         protected override void Update()

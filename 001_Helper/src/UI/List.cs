@@ -76,6 +76,10 @@ namespace Helper.UI
             // GetComponentsInChildren without includeInactive skips children that are inactive at
             // Awake. Order follows the hierarchy.
             m_items = GetComponentsInChildren<IListItem>().ToList();
+            for (int i = 0; i < m_items.Count; i++)
+            {
+                m_items[i].onSelection += OnItemSelection;
+            }
 
             // One parameter table is shared by every move, and only "Target" is rewritten per
             // item. Duration and curve are read here once, so later inspector edits do not reach

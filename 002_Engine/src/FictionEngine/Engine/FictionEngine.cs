@@ -455,7 +455,7 @@ public class Counters
 		}
 		if(!m_counters.ContainsKey(hash))
 		{
-			this.AddCounter(hash, value, valueIsCounter);
+			this.AddCounter(hash, value, false);
 			return;
 		}
 

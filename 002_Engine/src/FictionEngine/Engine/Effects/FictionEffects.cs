@@ -73,6 +73,7 @@ namespace FictionEngine.Engine.Effects
 		/// </summary>
 		private object CopyProperties(object from, object to)
 		{
+			to = to ?? Activator.CreateInstance(from.GetType());
 			if (from.GetType() != to.GetType())
 			{
 				Debug.LogError("Can't copy properties because types are not the same");
