@@ -1034,7 +1034,7 @@ public class Story : IStory
 		UnityEngine.Random.State state = UnityEngine.Random.state;
 		for(int i = objs.Count - 1; i >= 0; i--)
 		{
-			int j = UnityEngine.Random.Range(0, i); 
+			int j = UnityEngine.Random.Range(0, i + 1);
 			IFictionObject outcome = objs[i];
 			objs[i] = objs[j];
 			objs[j] = outcome;
