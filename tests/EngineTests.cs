@@ -274,6 +274,10 @@ public class EngineTests
 		Choose(s, "Narration");
 		Assert.Equal("P1", Texts(s.MoveNext()));
 		Assert.Equal(0, s.currentPlayer);
+		Story none = Make("E_NoMask", 2, T(P("Begin", false, new[] { 1 }), "Start"), Set(P("Nobody", true), 0));
+		Choose(none, "Begin");
+		Assert.Empty(none.MoveNext());
+		Assert.Equal(0, none.currentPlayer);
 	}
 
 	[Fact]

@@ -986,7 +986,7 @@ public class Story : IStory
 		return true;
 	}
 
-	private void ManageMasks(List<IFictionObject> objs)
+	private void ManageMasks(List<IFictionObject> objs, int turns = 0)
 	{
 		bool pass = true;
 		for(int i = 0; i < objs.Count; i++)
@@ -1008,10 +1008,10 @@ public class Story : IStory
 			}
         }
 
-		if(pass && objs.Count > 0)
+		if(pass && objs.Count > 0 && turns < m_players.Length)
 		{
 			this.NextPlayer();
-			this.ManageMasks(objs);
+			this.ManageMasks(objs, turns + 1);
 		} else
         {
 			for(int i = objs.Count - 1; i >= 0; i--)
