@@ -219,7 +219,7 @@ namespace FictionEngine.Engine.Effects
 			for (int i = 0; i < map.Length; i++) map[i] = i;
 			for (int i = 0; i < map.Length; i++)
 			{
-				int p = Random.Range(0, map.Length);
+				int p = Random.Range(i, map.Length);
 				int mem = map[i];
 				map[i] = map[p];
 				map[p] = mem;
@@ -286,7 +286,7 @@ namespace FictionEngine.Engine.Effects
 			for (int i = 0; i < map.Length; i++) map[i] = i;
 			for (int i = 0; i < map.Length; i++)
 			{
-				int p = Random.Range(0, map.Length);
+				int p = Random.Range(i, map.Length);
 				int mem = map[i];
 				map[i] = map[p];
 				map[p] = mem;
