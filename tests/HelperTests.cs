@@ -580,6 +580,7 @@ public class HelperTests : System.IDisposable
 	{
 		GameObject root = Obj("Panels", null, 800, 600, false);
 		panels = new[] { "Main", "Options", "Credits" }.Select(n => Obj(n, root, 800, 600).AddComponent<PanelItem>()).ToArray();
+		root.transform.localScale = new Vector3(2, 2, 1);
 		PanelsManager manager = root.AddComponent<PanelsManager>();
 		root.SetActive(true);
 		Scene.Frames(1);
@@ -601,6 +602,7 @@ public class HelperTests : System.IDisposable
 		Scene.Frames(1, .15f);
 		Near(600, Pos(p[1]).x);
 		Assert.True(Blocked(p[1]) && Blocked(p[0]));
+		Assert.Equal(Vector3.one, p[1].transform.FindChild("Blocker").localScale);
 		Scene.Frames(1, .15f);
 		Near(0, Pos(p[1]).x);
 		Assert.False(Blocked(p[1]));

@@ -22,10 +22,30 @@ namespace UnityEngine
 
         public void SetParent(Transform parent)
         {
+            SetParent(parent, true);
+        }
+
+        // With worldPositionStays the world scale is kept, so the local scale is rescaled from the
+        // old parent's world scale to the new one's. World positions are not tracked.
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (worldPositionStays)
+            {
+                Vector3 from = WorldScale(m_parent), to = WorldScale(parent);
+                localScale = new Vector3(localScale.x * from.x / to.x, localScale.y * from.y / to.y, localScale.z * from.z / to.z);
+            }
             if (!ReferenceEquals(m_parent, null)) m_parent.m_children.Remove(this);
             m_parent = parent;
             if (!ReferenceEquals(parent, null)) parent.m_children.Add(this);
             gameObject.RefreshTree();
+        }
+
+        static Vector3 WorldScale(Transform transform)
+        {
+            Vector3 scale = Vector3.one;
+            for (; !ReferenceEquals(transform, null); transform = transform.m_parent)
+                scale = new Vector3(scale.x * transform.localScale.x, scale.y * transform.localScale.y, scale.z * transform.localScale.z);
+            return scale;
         }
 
         public Transform FindChild(string name)

@@ -26,7 +26,7 @@ namespace Helper.UI
             // NonDrawingGraphic gives it a raycast target with no mesh, and a Button with no
             // transition swallows clicks with no visual effect.
             m_blocker = new GameObject("Blocker").AddComponent<RectTransform>();
-            m_blocker.SetParent(transform);
+            m_blocker.SetParent(transform, false);
             m_blocker.anchorMin = Vector2.zero;
             m_blocker.anchorMax = Vector2.one;
             // With stretched anchors this leaves a sizeDelta of zero, so the blocker fills the
