@@ -74,6 +74,16 @@ namespace Helper.UI
                 m_conditions[i].item.OnChange += OnConditionChange;
             }
         }
+        /// <summary>
+        /// Called when the component is destroyed.
+        /// </summary>
+        private void OnDestroy()
+        {
+            for (int i = 0; i < m_conditions.Length; i++)
+            {
+                m_conditions[i].item.OnChange -= OnConditionChange;
+            }
+        }
         #endregion
 
         #region Callbacks

@@ -38,6 +38,16 @@ namespace Helper.UI
             // value yet.
             SetButton();
         }
+        /// <summary>
+        /// Called when the component is destroyed.
+        /// </summary>
+        private void OnDestroy()
+        {
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i].OnChange -= OnItemChanged;
+            }
+        }
         #endregion
         #region Callbacks
         /// <summary>
