@@ -56,10 +56,10 @@ namespace Helper.UI
         }
         public static string GetTextAtIndex(int index)
         {
-            // An out-of-range index or no loaded language gives an empty string. Each entry needs
-            // a "value" child.
-            if (m_node != null && index >= 0 && index < m_node.ChildNodes.Count)
-                return m_node.ChildNodes[index]["value"].InnerText;
+            // An out-of-range index or no loaded language gives an empty string. Each entry is an
+            // element with a "value" child; comments between entries are not counted.
+            if (m_node != null && index >= 0 && index < m_node.SelectNodes("*").Count)
+                return m_node.SelectNodes("*")[index]["value"].InnerText;
             return string.Empty;
         }
         private void UpdateText()
