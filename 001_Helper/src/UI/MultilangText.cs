@@ -58,8 +58,9 @@ namespace Helper.UI
         {
             // An out-of-range index or no loaded language gives an empty string. Each entry is an
             // element with a "value" child; comments between entries are not counted.
-            if (m_node != null && index >= 0 && index < m_node.SelectNodes("*").Count)
-                return m_node.SelectNodes("*")[index]["value"].InnerText;
+            XmlNodeList entries = m_node != null ? m_node.SelectNodes("*") : null;
+            if (entries != null && index >= 0 && index < entries.Count)
+                return entries[index]["value"].InnerText;
             return string.Empty;
         }
         private void UpdateText()
