@@ -308,7 +308,7 @@ public class EngineTests
 	public void Counters_ClampLoopAndOperators()
 	{
 		Counters c = new Counters();
-		Func<string, int> v = name => { int value; return c.GetCountervalue(H(name), out value) ? value : int.MinValue; };
+		Func<string, int> v = name => { int value; return c.GetCounterValue(H(name), out value) ? value : int.MinValue; };
 		c.AddCounter(H("clamp"), 5, false, 'c', 0, 10);
 		c.UpdateCounter(H("clamp"), 20, false, '+');
 		Assert.Equal(10, v("clamp"));

@@ -107,7 +107,7 @@ public abstract class FictionObject : IFictionObject
 		}
 	}
 
-	public bool IsTaged(int tag)
+	public bool IsTagged(int tag)
 	{
 		if(this.hashedTags == null)
 		{
@@ -470,7 +470,7 @@ public class Counters
 		}
 	}
 
-	public bool GetCountervalue(int hash, out int value)
+	public bool GetCounterValue(int hash, out int value)
 	{
 		value = -1;
 		if(!m_counters.ContainsKey(hash))
@@ -668,7 +668,7 @@ public class Player
 		}
 	}
 
-	public bool ContainsAllTagS(Tag[] tags)
+	public bool ContainsAllTags(Tag[] tags)
 	{
 		if(tags == null)
 		{
@@ -941,7 +941,7 @@ public class Story : IStory
 
 		for(int i = 0; i < m_fictionObjects.Length; i++)
 		{
-			if(m_fictionObjects[i].IsTaged(tag) && this.IsValid(m_fictionObjects[i]))
+			if(m_fictionObjects[i].IsTagged(tag) && this.IsValid(m_fictionObjects[i]))
 			{
 				result.Add(m_fictionObjects[i]);
 			}
@@ -957,7 +957,7 @@ public class Story : IStory
 
 	private bool TagsAreOk(IFictionObject obj)
 	{
-		return m_player.ContainsAllTagS(obj.hashedTags);
+		return m_player.ContainsAllTags(obj.hashedTags);
 	}
 	
 	private bool CountersAreOk(IFictionObject obj)
@@ -970,7 +970,7 @@ public class Story : IStory
 		for(int i = 0; i < obj.counters.Length; i++)
 		{
 			int value;
-			if(m_counters.GetCountervalue(obj.counters[i].hash, out value))
+			if(m_counters.GetCounterValue(obj.counters[i].hash, out value))
 			{
 				if(!obj.counters[i].CompareTo(value))
 				{
@@ -1109,7 +1109,7 @@ public class Story : IStory
 	public int GetCounterValue(int hash)
 	{
 		int val;
-		m_counters.GetCountervalue(hash, out val);
+		m_counters.GetCounterValue(hash, out val);
 		return val;
 	}
 

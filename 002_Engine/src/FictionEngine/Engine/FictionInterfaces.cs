@@ -95,7 +95,7 @@ namespace FictionEngine.Engine
 
 		void Initialize(IStory story, int languageID);
 		void Select();
-		bool IsTaged(int tag);
+		bool IsTagged(int tag);
 		bool HasPriorityOver(IFictionObject other);
 
 		object GetPersistentData();

@@ -25,9 +25,9 @@ namespace FictionEngine.Engine.MatchResolvers
 			m_overrideColor = (bool)EngineSettings.instance.fields["Coded Words Custom Color"];
 		}
 		
-		public override string Resolve(string[] paramaters)
+		public override string Resolve(string[] parameters)
 		{
-			string word = CodedWords.instance.GetWordValue(paramaters[2]);
+			string word = CodedWords.instance.GetWordValue(parameters[2]);
 			if (m_toUpper) word = word.ToUpper();
 			if (m_overrideColor) word = string.Format("<color=#{0}>{1}</color>", m_hex, word);
 			
