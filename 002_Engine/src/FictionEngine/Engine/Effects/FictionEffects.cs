@@ -196,8 +196,7 @@ namespace FictionEngine.Engine.Effects
 		protected override void Behavior()
 		{
 			base.Behavior();
-			float d = Random.value;
-			if (percent >= d) story.AddTags(hashedTags, mask);
+			if (percent >= Random.value) story.AddTags(hashedTags, mask);
 		}
 	}
 
@@ -263,8 +262,7 @@ namespace FictionEngine.Engine.Effects
 		protected override void Behavior()
 		{
 			base.Behavior();
-			float d = Random.value;
-			if (percent >= d) story.RemoveTags(hashedTags, mask);
+			if (percent >= Random.value) story.RemoveTags(hashedTags, mask);
 		}
 	}
 
