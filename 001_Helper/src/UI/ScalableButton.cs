@@ -10,7 +10,7 @@ namespace Helper.UI
     /// </summary>
     public class ScalableButton : EventTrigger
     {
-        #region Vriables
+        #region Variables
         /// <summary>
         /// Scaling animation
         /// </summary>
@@ -31,7 +31,7 @@ namespace Helper.UI
             Hashtable hastable = new Hashtable();
             // A 0.1 s press animation that is rewound on release or when the pointer leaves.
             hastable.Add("Duration", 0.1f);
-            hastable.Add("Curve", CreateLinearCurve());
+            hastable.Add("Curve", CreateEaseOutCurve());
             hastable.Add("Target", target);
             m_animation.Initialize(hastable);
         }
@@ -59,7 +59,7 @@ namespace Helper.UI
         }
         #endregion
         #region Methods
-        public AnimationCurve CreateLinearCurve()
+        public AnimationCurve CreateEaseOutCurve()
         {
             // The curve starts with slope tan(π/3) ≈ 1.73 and ends flat, so scaling is quick at
             // first and eases into the target.
