@@ -134,7 +134,7 @@ namespace Helper.UI
             if (onSelection != null) onSelection(this);
         }
         #endregion
-        #region Public Pirtual Methods
+        #region Public Virtual Methods
         /// <summary>
         /// Gets the value contained by the item.
         /// </summary>

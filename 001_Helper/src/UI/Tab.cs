@@ -49,10 +49,10 @@ namespace Helper.UI
             {
                 // Falls back to a child named "Button". The button may stay null, and Select,
                 // Deselect and TabsManager allow that.
-                Transform buttonTranform = transform.FindChild("Button");
-                if (buttonTranform != null)
+                Transform buttonTransform = transform.FindChild("Button");
+                if (buttonTransform != null)
                 {
-                    m_button = buttonTranform.GetComponent<Button>();
+                    m_button = buttonTransform.GetComponent<Button>();
                 }
             }
             // A child named "Content" is required, or Awake throws.
