@@ -69,7 +69,7 @@ namespace Helper.UI
             // new template.
             text = GetTextAtIndex(this.index);
             if(onLangChanged != null)
-                onLangChanged((text));
+                onLangChanged(text);
         }
         #endregion
     }

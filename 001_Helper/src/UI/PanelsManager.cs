@@ -35,7 +35,7 @@ namespace Helper.UI
             {
                 m_items[i].SetAnimationParameters(hastable);
                 // Only the first panel starts visible, matching m_current = 0.
-                m_items[i].gameObject.SetActive(i == 0 ? true : false);
+                m_items[i].gameObject.SetActive(i == 0);
             }
             m_current = 0;
         }

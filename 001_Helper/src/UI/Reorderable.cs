@@ -152,8 +152,7 @@ namespace Helper.UI
         /// </summary>
         public override string ToString()
         {
-            string text = "active : " + m_active;
-            return text;
+            return "active : " + m_active;
         }
         #endregion
     }
